@@ -1,0 +1,136 @@
+using System;
+
+internal sealed class IntValue : ValueBase {
+    private int storedValue;
+
+    public int Value() {
+        return storedValue;
+    }
+
+    public void Value(int value) {
+        storedValue = value;
+    }
+
+    public override object ValueObject {
+        get {
+            return Value();
+        }
+        set {
+            if (value is long) {
+                Value((int)(long)value);
+                return;
+            }
+
+            if (value is ushort) {
+                Value((int)(ushort)value);
+                return;
+            }
+
+            if (value is uint) {
+                Value((int)(uint)value);
+                return;
+            }
+
+            if (value is ulong) {
+                Value((int)(ulong)value);
+                return;
+            }
+
+            if (value is float) {
+                Value((int)(float)value);
+                return;
+            }
+
+            if (value is double) {
+                Value((int)(double)value);
+                return;
+            }
+
+            Value(Convert.ToInt32(value));
+        }
+    }
+
+    public override ValueBase Clone() {
+        IntValue copy = new IntValue();
+        copy.Value(storedValue);
+        copy.fc(fc());
+        return copy;
+    }
+
+    public override ValueKind Kind {
+        get {
+            return ValueKind.Int32;
+        }
+    }
+
+    public override ValueBase CopyFrom(ValueBase source) {
+        fc(source.fc());
+
+        switch (source.Kind) {
+        case ValueKind.Char:
+            Value((int)Convert.ToByte(((ByteValue)source).wu()));
+            break;
+
+        case ValueKind.Byte:
+            Value((int)((ByteValue2)source).GetValue());
+            break;
+
+        case ValueKind.Int16:
+            Value((int)((ShortValueHolder)source).Value());
+            break;
+
+        case ValueKind.Int32:
+            Value(((IntValue)source).Value());
+            break;
+
+        case ValueKind.Single:
+            Value((int)((DoubleValue)source).zd());
+            break;
+
+        case ValueKind.Double:
+            Value((int)((DoubleValue2)source).aie());
+            break;
+
+        case ValueKind.Int64:
+            Value(Convert.ToInt32(((LongVariant)source).GetValue()));
+            break;
+
+        case ValueKind.Enum:
+            Value(Convert.ToInt32((object)((ConvertibleValue)source).zb()));
+            break;
+
+        case ValueKind.DateTime:
+            Value(Convert.ToInt32(((DateTimeValue)source).alt()));
+            break;
+
+        case ValueKind.IntPtr:
+            Value((int)(IntPtr)((IntPtrValue)source).wz());
+            break;
+
+        case ValueKind.UIntPtr:
+            Value((int)(uint)(UIntPtr)((UIntPtrValue)source).GetValue());
+            break;
+
+        case ValueKind.UInt16:
+            Value((int)((BoolValue)source).alo());
+            break;
+
+        case ValueKind.SByte:
+            Value((int)((ByteValue3)source).aic());
+            break;
+
+        case ValueKind.UInt64:
+            Value((int)((UInt64Value)source).GetValue());
+            break;
+
+        case ValueKind.UInt32:
+            Value((int)((NativeValue)source).alq());
+            break;
+
+        default:
+            throw new ArgumentOutOfRangeException();
+        }
+
+        return this;
+    }
+}
