@@ -28,7 +28,7 @@ internal sealed class ArrayElementAccessor : ComparableBase
         index = newIndex;
     }
 
-    public override object Element
+    public override object ValueObject
     {
         // Works only on one-dimensional arrays; an index out of range throws.
         get { return array.GetValue(index); }

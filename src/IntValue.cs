@@ -53,7 +53,7 @@ internal sealed class IntValue : ValueBase {
     public override ValueBase Clone() {
         IntValue copy = new IntValue();
         copy.Value(storedValue);
-        copy.fc(fc());
+        copy.Tag(Tag());
         return copy;
     }
 
@@ -64,7 +64,7 @@ internal sealed class IntValue : ValueBase {
     }
 
     public override ValueBase CopyFrom(ValueBase source) {
-        fc(source.fc());
+        Tag(source.Tag());
 
         switch (source.Kind) {
         case ValueKind.Char:
@@ -88,19 +88,19 @@ internal sealed class IntValue : ValueBase {
             break;
 
         case ValueKind.Double:
-            Value((int)((DoubleValue2)source).aie());
+            Value((int)((DoubleValue2)source).GetValue());
             break;
 
         case ValueKind.Int64:
             Value(Convert.ToInt32(((LongVariant)source).GetValue()));
             break;
 
-        case ValueKind.Enum:
-            Value(Convert.ToInt32((object)((ConvertibleValue)source).zb()));
+        case ValueKind.Convertible:
+            Value(Convert.ToInt32((object)((ConvertibleValue)source).GetValue()));
             break;
 
         case ValueKind.DateTime:
-            Value(Convert.ToInt32(((DateTimeValue)source).alt()));
+            Value(Convert.ToInt32(((DateTimeValue)source).GetValue()));
             break;
 
         case ValueKind.IntPtr:
@@ -112,11 +112,11 @@ internal sealed class IntValue : ValueBase {
             break;
 
         case ValueKind.UInt16:
-            Value((int)((BoolValue)source).alo());
+            Value((int)((BoolValue)source).GetValue());
             break;
 
         case ValueKind.SByte:
-            Value((int)((ByteValue3)source).aic());
+            Value((int)((ByteValue3)source).GetValue());
             break;
 
         case ValueKind.UInt64:
@@ -124,7 +124,7 @@ internal sealed class IntValue : ValueBase {
             break;
 
         case ValueKind.UInt32:
-            Value((int)((NativeValue)source).alq());
+            Value((int)((NativeValue)source).GetValue());
             break;
 
         default:

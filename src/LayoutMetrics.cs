@@ -36,7 +36,7 @@ internal sealed class LayoutMetrics {
     }
 
     static LayoutMetrics() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "HPVR$NK'![", (object[])null);
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "HPVR$NK'![", (object[])null);
     }
 
     public int Width() {
@@ -160,30 +160,96 @@ internal sealed class LayoutMetrics {
     }
 
     private void Recalculate() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "5oYcDNK'![", new object[] { this });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "5oYcDNK'![", new object[] { this });
     }
 
     private void Init() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "W#L\\VNK'![", new object[] { this });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "W#L\\VNK'![", new object[] { this });
     }
 
     private void Init(int first, int second, int third, int fourth) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "4rTB@NK'![", new object[] { this, first, second, third, fourth });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "4rTB@NK'![", new object[] { this, first, second, third, fourth });
     }
 
     private void Init(int first, int second, int third, int fourth, int fifth) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "`taPoNK'![", new object[] { this, first, second, third, fourth, fifth });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "`taPoNK'![", new object[] { this, first, second, third, fourth, fifth });
     }
 
     private void Init(int first, int second, int third, bool flag, int fourth, int fifth) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "G86'tNK'![", new object[] { this, first, second, third, flag, fourth, fifth });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "G86'tNK'![", new object[] { this, first, second, third, flag, fourth, fifth });
     }
 
     private void Init(int first, int second, int third, bool flag, int fourth, int fifth, int sixth) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "<\"t:PNK'![", new object[] { this, first, second, third, flag, fourth, fifth, sixth });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "<\"t:PNK'![", new object[] { this, first, second, third, flag, fourth, fifth, sixth });
     }
 
     private void Init(int first, int second, int third, int fourth, bool flag, int fifth, int sixth, int seventh) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), ">Si?[NK'![", new object[] { this, first, second, third, fourth, flag, fifth, sixth, seventh });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), ">Si?[NK'![", new object[] { this, first, second, third, fourth, flag, fifth, sixth, seventh });
+    }
+
+    [Body("HPVR$NK'![")]
+    private static void LayoutMetricsBody() {
+        DefaultCount = 10;
+    }
+
+    /// <summary>
+    /// Derives the unset Right and Bottom from the set Left, Width, Top and Height.
+    /// </summary>
+    [Body("5oYcDNK'![")]
+    private void RecalculateBody() {
+        if (!IsRightSet() && IsLeftSet() && IsWidthSet()) {
+            Right(Left() + Width());
+        }
+
+        if (!IsBottomSet() && IsTopSet() && IsHeightSet()) {
+            Bottom(Top() + Height());
+        }
+    }
+
+    [Body("W#L\\VNK'![")]
+    private void InitBody() {
+        width = height = left = top = right = bottom = margin = padding = spacing = depth = -1;
+    }
+
+    [Body("4rTB@NK'![")]
+    private void InitBody(int first, int second, int third, int fourth) {
+        InitBody();
+        width = first;
+        height = second;
+        left = third;
+        top = fourth;
+    }
+
+    [Body("`taPoNK'![")]
+    private void InitBody(int first, int second, int third, int fourth, int fifth) {
+        InitBody(first, second, third, fourth);
+        right = fifth;
+    }
+
+    [Body("G86'tNK'![")]
+    private void InitBody(int first, int second, int third, bool flag, int fourth, int fifth) {
+        InitBody(first, second, third, fourth, fifth);
+        if (flag) {
+            Recalculate();
+        }
+    }
+
+    [Body("<\"t:PNK'![")]
+    private void InitBody(int first, int second, int third, bool flag, int fourth, int fifth, int sixth) {
+        InitBody(first, second, third, fourth, fifth);
+        bottom = sixth;
+        if (flag) {
+            Recalculate();
+        }
+    }
+
+    [Body(">Si?[NK'![")]
+    private void InitBody(int first, int second, int third, int fourth, bool flag, int fifth, int sixth, int seventh) {
+        InitBody(first, second, third, fourth, fifth);
+        bottom = sixth;
+        margin = seventh;
+        if (flag) {
+            Recalculate();
+        }
     }
 }

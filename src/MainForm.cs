@@ -53,75 +53,75 @@ public sealed class MainForm : Form {
     }
 
     private void newItem_Click(object sender, EventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "W`P1@NK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "W`P1@NK'![", new object[] { this, sender, e });
     }
 
     private void InitStatusStrip() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "](CuCNK'![", new object[] { this });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "](CuCNK'![", new object[] { this });
     }
 
     private void InitCenterControls() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "nFDR\"NK'![", new object[] { this });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "nFDR\"NK'![", new object[] { this });
     }
 
     private void InitBottomControls() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "q%&IGNK'![", new object[] { this });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "q%&IGNK'![", new object[] { this });
     }
 
     private void InitTopControls() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "]aKg\\NK'![", new object[] { this });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "]aKg\\NK'![", new object[] { this });
     }
 
     private void InitGridColumns() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "@g%dPNK'![", new object[] { this });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "@g%dPNK'![", new object[] { this });
     }
 
     private int GetSignalIndex(int row) {
-        return (int)ResourceProvider.GetSession().anu(ResourceProvider.OpenResourceStream(), "", new object[] { this, row });
+        return (int)ResourceProvider.GetSession().Evaluate(ResourceProvider.OpenResourceStream(), "GetSignalIndex", new object[] { this, row });
     }
 
     private void NewTable() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "W!86BNK'![", new object[] { this });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "W!86BNK'![", new object[] { this });
     }
 
     private void SaveTable() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "]H<,oNK'![", new object[] { this });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "]H<,oNK'![", new object[] { this });
     }
 
     private void SaveTableAs() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "Cab:(NK'![", new object[] { this });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "Cab:(NK'![", new object[] { this });
     }
 
     private void saveItem_Click(object sender, EventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "+]jYaNK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "+]jYaNK'![", new object[] { this, sender, e });
     }
 
     private void saveMenuItem_Click(object sender, EventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "9NI.6NK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "9NI.6NK'![", new object[] { this, sender, e });
     }
 
     private void saveAsMenuItem_Click(object sender, EventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "Ro#**NK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "Ro#**NK'![", new object[] { this, sender, e });
     }
 
     private void aboutMenuItem_Click(object sender, EventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "p/?s3NK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "p/?s3NK'![", new object[] { this, sender, e });
     }
 
     private void closeItem_Click(object sender, EventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "'iL$PNK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "'iL$PNK'![", new object[] { this, sender, e });
     }
 
     private void MainForm_FormClosed(object sender, FormClosedEventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "SSjFJNK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "SSjFJNK'![", new object[] { this, sender, e });
     }
 
     private void dgOutputDGAnalogDigitalTable_CellClick(object sender, DataGridViewCellEventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "?uCsbNK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "?uCsbNK'![", new object[] { this, sender, e });
     }
 
     private void dgOutputDGAnalogDigitalTable_DataError(object sender, DataGridViewDataErrorEventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "YBZ%fNK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "YBZ%fNK'![", new object[] { this, sender, e });
     }
 
     protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
@@ -129,46 +129,46 @@ public sealed class MainForm : Form {
         Invoker invoker = ResourceProvider.GetSession();
         Stream stream = ResourceProvider.OpenResourceStream();
         try {
-            return (bool)invoker.anu(stream, "[<.ChNK'![", args);
+            return (bool)invoker.Evaluate(stream, "[<.ChNK'![", args);
         } finally {
             msg = (Message)args[1];
         }
     }
 
     private string Program_BaseForm_FormTitle(string title) {
-        return (string)ResourceProvider.GetSession().anu(ResourceProvider.OpenResourceStream(), "", new object[] { this, title });
+        return (string)ResourceProvider.GetSession().Evaluate(ResourceProvider.OpenResourceStream(), "Program_BaseForm_FormTitle", new object[] { this, title });
     }
 
     private void SelectSheet(int sheetIndex) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "WecUpNK'![", new object[] { this, sheetIndex });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "WecUpNK'![", new object[] { this, sheetIndex });
     }
 
     private void dgOutputDGAnalogDigitalTable_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "Xd\"d*NK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "Xd\"d*NK'![", new object[] { this, sender, e });
     }
 
     private void dgOutputDGAnalogDigitalTable_CellEndEdit(object sender, DataGridViewCellEventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "_e>$jNK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "_e>$jNK'![", new object[] { this, sender, e });
     }
 
     private void dgOutputDGAnalogDigitalTable_CellValidating(object sender, DataGridViewCellValidatingEventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "BpO^=NK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "BpO^=NK'![", new object[] { this, sender, e });
     }
 
     private void dgOutputDGAnalogDigitalTable_CellValueChanged(object sender, DataGridViewCellEventArgs e) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "0PZT.NK'![", new object[] { this, sender, e });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "0PZT.NK'![", new object[] { this, sender, e });
     }
 
     private void LoadDGAnalogDigitalSignals(int sheetInd) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "b+=QQNK'![", new object[] { this, sheetInd });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "b+=QQNK'![", new object[] { this, sheetInd });
     }
 
     protected override void Dispose(bool disposing) {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), ":p#\\;NK'![", new object[] { this, disposing });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), ":p#\\;NK'![", new object[] { this, disposing });
     }
 
     private void InitializeComponent() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "DE!Q9NK'![", new object[] { this });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "DE!Q9NK'![", new object[] { this });
     }
 
     private static void UpdateDisplayedInfo(ref string title, ref string fileName, ref string header1, ref string header2, ref string protocol, ref string equipName, ref string equipClass, ref string equipLoc, ref string bayName, ref int nDgAnalogDigitalSignals) {
@@ -176,7 +176,7 @@ public sealed class MainForm : Form {
         Invoker invoker = ResourceProvider.GetSession();
         Stream stream = ResourceProvider.OpenResourceStream();
         try {
-            invoker.bgw(stream, "8be:+NK'![", args);
+            invoker.Execute(stream, "8be:+NK'![", args);
         } finally {
             title = (string)args[0];
             fileName = (string)args[1];
@@ -192,6 +192,6 @@ public sealed class MainForm : Form {
     }
 
     private void InitForm() {
-        ResourceProvider.GetSession().bgw(ResourceProvider.OpenResourceStream(), "Sbe>,NK'![", new object[] { this });
+        ResourceProvider.GetSession().Execute(ResourceProvider.OpenResourceStream(), "Sbe>,NK'![", new object[] { this });
     }
 }

@@ -6,7 +6,7 @@ internal static class Program2
     /// The attribute takes effect only if this method is the process entry point.
     /// </summary>
     [STAThread]
-    private static void Start()
+    private static void Main()
     {
         Program.Main();
     }

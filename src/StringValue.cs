@@ -14,7 +14,7 @@ internal sealed class StringValue : ValueBase
         text = newText;
     }
 
-    public override object Value
+    public override object ValueObject
     {
         get { return GetText(); }
         set { SetText((string)value); }

@@ -22,7 +22,7 @@ internal sealed class UIntPtrValue : ValueBase
         return copy;
     }
 
-    public override object Value
+    public override object ValueObject
     {
         get { return GetValue(); }
         set { SetValue((UIntPtr)value); }
@@ -57,7 +57,7 @@ internal sealed class UIntPtrValue : ValueBase
                 SetValue((UIntPtr)(uint)((DoubleValue2)other).GetValue());
                 break;
             case ValueKind.IntPtr:
-                SetValue((UIntPtr)((NativeValue)other).GetValue());
+                SetValue((UIntPtr)(ulong)(long)((IntPtrValue)other).wz());
                 break;
             case ValueKind.Int64:
                 SetValue((UIntPtr)(ulong)((LongVariant)other).GetValue());
