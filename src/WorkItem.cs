@@ -1,11 +1,10 @@
-using System.Collections.Generic;
-
 /// <summary>
-/// A script read from its file: the header line that readies the device, and the commands after it.
+/// A script read from its file: the header line that readies the device (null when it is not to be
+/// sent), and the commands after it as one text, a command a line.
 /// </summary>
 internal sealed class WorkItem
 {
     public string Header { get; set; }
 
-    public List<string> Commands { get; set; }
+    public string Input { get; set; }
 }
