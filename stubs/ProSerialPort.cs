@@ -27,19 +27,9 @@ namespace BFDX.IO.Ports.Protocol_v1
             set { port.ReadTimeout = value; }
         }
 
-        public bool IsOpen
-        {
-            get { return port.IsOpen; }
-        }
-
         public void Open()
         {
             port.Open();
-        }
-
-        public void Close()
-        {
-            port.Close();
         }
 
         public void WriteLine(string text)
