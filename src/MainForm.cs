@@ -486,7 +486,7 @@ public sealed class MainForm : Form {
             saveItem_Click(this, EventArgs.Empty);
             return true;
         case Keys.Control | Keys.PageDown:
-            SelectSheet(sheetIndex + 1);
+            SelectSheet(Math.Min(sheetIndex + 1, ReadSheets().Count));
             return true;
         case Keys.Control | Keys.PageUp:
             SelectSheet(Math.Max(0, sheetIndex - 1));

@@ -82,6 +82,8 @@ public class MainFormTests : IDisposable
             Grid(form)[1, 0].Value = "first";
             Assert.True(Press(form, Keys.Control | Keys.S));
             Assert.True(Press(form, Keys.Control | Keys.PageDown));
+            Press(form, Keys.Control | Keys.PageDown);
+            Assert.Equal("Sheet2", Field<string>(form, "sheetName"));
             Assert.Equal("", Convert.ToString(Grid(form)[1, 0].Value));
             Grid(form)[1, 0].Value = "second";
             Press(form, Keys.Control | Keys.S);
