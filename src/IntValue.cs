@@ -68,7 +68,7 @@ internal sealed class IntValue : ValueBase {
 
         switch (source.Kind) {
         case ValueKind.Char:
-            Value((int)Convert.ToByte(((ByteValue)source).wu()));
+            Value((int)Convert.ToByte(((ByteValue)source).GetValue()));
             break;
 
         case ValueKind.Byte:
@@ -84,7 +84,7 @@ internal sealed class IntValue : ValueBase {
             break;
 
         case ValueKind.Single:
-            Value((int)((DoubleValue)source).zd());
+            Value((int)((DoubleValue)source).GetValue());
             break;
 
         case ValueKind.Double:
@@ -104,7 +104,7 @@ internal sealed class IntValue : ValueBase {
             break;
 
         case ValueKind.IntPtr:
-            Value((int)(IntPtr)((IntPtrValue)source).wz());
+            Value((int)(IntPtr)((IntPtrValue)source).GetValue());
             break;
 
         case ValueKind.UIntPtr:

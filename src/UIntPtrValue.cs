@@ -57,7 +57,7 @@ internal sealed class UIntPtrValue : ValueBase
                 SetValue((UIntPtr)(uint)((DoubleValue2)other).GetValue());
                 break;
             case ValueKind.IntPtr:
-                SetValue((UIntPtr)(ulong)(long)((IntPtrValue)other).wz());
+                SetValue((UIntPtr)(ulong)(long)((IntPtrValue)other).GetValue());
                 break;
             case ValueKind.Int64:
                 SetValue((UIntPtr)(ulong)((LongVariant)other).GetValue());

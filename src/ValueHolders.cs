@@ -6,7 +6,7 @@ using System;
 internal sealed class ByteValue : ValueBase {
     private char value;
 
-    public char wu() {
+    public char GetValue() {
         return value;
     }
 
@@ -57,7 +57,7 @@ internal sealed class ShortValueHolder : ValueBase {
 internal sealed class DoubleValue : ValueBase {
     private float value;
 
-    public float zd() {
+    public float GetValue() {
         return value;
     }
 
@@ -142,7 +142,7 @@ internal sealed class DateTimeValue : ValueBase {
 internal sealed class IntPtrValue : ValueBase {
     private IntPtr value;
 
-    public IntPtr wz() {
+    public IntPtr GetValue() {
         return value;
     }
 
