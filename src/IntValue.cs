@@ -22,7 +22,7 @@ internal sealed class IntValue : ValueBase {
             }
 
             if (value is ushort) {
-                Value((int)(ushort)value);
+                Value((ushort)value);
                 return;
             }
 
@@ -68,15 +68,15 @@ internal sealed class IntValue : ValueBase {
 
         switch (source.Kind) {
         case ValueKind.Char:
-            Value((int)Convert.ToByte(((ByteValue)source).GetValue()));
+            Value(Convert.ToByte(((ByteValue)source).GetValue()));
             break;
 
         case ValueKind.Byte:
-            Value((int)((ByteValue2)source).GetValue());
+            Value(((ByteValue2)source).GetValue());
             break;
 
         case ValueKind.Int16:
-            Value((int)((ShortValueHolder)source).Value());
+            Value(((ShortValueHolder)source).Value());
             break;
 
         case ValueKind.Int32:
@@ -96,7 +96,7 @@ internal sealed class IntValue : ValueBase {
             break;
 
         case ValueKind.Convertible:
-            Value(Convert.ToInt32((object)((ConvertibleValue)source).GetValue()));
+            Value(Convert.ToInt32(((ConvertibleValue)source).GetValue()));
             break;
 
         case ValueKind.DateTime:
@@ -104,19 +104,19 @@ internal sealed class IntValue : ValueBase {
             break;
 
         case ValueKind.IntPtr:
-            Value((int)(IntPtr)((IntPtrValue)source).GetValue());
+            Value((int)((IntPtrValue)source).GetValue());
             break;
 
         case ValueKind.UIntPtr:
-            Value((int)(uint)(UIntPtr)((UIntPtrValue)source).GetValue());
+            Value((int)(uint)((UIntPtrValue)source).GetValue());
             break;
 
         case ValueKind.UInt16:
-            Value((int)((BoolValue)source).GetValue());
+            Value(((BoolValue)source).GetValue());
             break;
 
         case ValueKind.SByte:
-            Value((int)((ByteValue3)source).GetValue());
+            Value(((ByteValue3)source).GetValue());
             break;
 
         case ValueKind.UInt64:
