@@ -57,7 +57,7 @@ public class ScriptRunnerTests : IDisposable
     {
         string dir = StartDevice("");
         string log;
-        Assert.Equal(0, Run(dir, Script("HELLO v1\nSET a 1\n\nGET a\n"), out log));
+        Assert.Equal((int)OperationResult.Success, Run(dir, Script("HELLO v1\nSET a 1\n\nGET a\n"), out log));
         Assert.Equal(new[] { "HELLO v1", "SET a 1", "GET a" }, File.ReadAllLines(dir + "/received"));
         Assert.Contains("< OK 1", log);
     }
